@@ -1,0 +1,9 @@
+using MessagePack;
+
+namespace DraviBex.SharedLogic.Modules
+{
+    [MessagePackObject(false)]
+    public class ConsumableModuleState
+    {
+    }
+}

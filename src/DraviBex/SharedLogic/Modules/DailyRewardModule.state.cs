@@ -1,0 +1,5 @@
+using MessagePack;
+
+namespace DraviBex.SharedLogic.Modules
+{
+}

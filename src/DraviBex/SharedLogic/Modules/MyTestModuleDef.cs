@@ -1,0 +1,11 @@
+using System;
+
+namespace DraviBex.SharedLogic.Modules
+{
+    [Serializable]
+    public class MyTestModuleDef
+    {
+        public string Id;
+        public int Amount;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DraviBex.SharedLogic.Modules
+{
+    [Serializable]
+    public class PremiumShopClaimDef
+    {
+        public string Tag;
+        public string ChestRewardId;
+    }
+}

@@ -1,0 +1,10 @@
+using MessagePack;
+using S;
+
+namespace S
+{
+    [MessagePackObject(false)]
+    public class ConsumableModuleItem : Item
+    {
+    }
+}

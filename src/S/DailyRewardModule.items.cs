@@ -1,0 +1,6 @@
+using MessagePack;
+using S;
+
+namespace S
+{
+}

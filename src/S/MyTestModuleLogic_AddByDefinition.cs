@@ -1,0 +1,13 @@
+using System;
+
+namespace S
+{
+    using MessagePack;
+    [MessagePackObject]
+    public class MyTestModuleLogic_AddByDefinition
+        {
+        [Key((int) 1)]
+        public System.String id{ get; set; }
+        
+    }
+}

@@ -1,0 +1,8 @@
+namespace S
+{
+    using MessagePack;
+    [MessagePackObject]
+    public class MyTestModuleLogic_AnotherTestCommand
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace S
+{
+    using MessagePack;
+    [MessagePackObject]
+    public class PerksModule_ChoosePerk
+        {
+        [Key((int) 1)]
+        public System.Int32 serialId{ get; set; }
+        [Key((int) 2)]
+        public System.String perk{ get; set; }
+        
+    }
+}

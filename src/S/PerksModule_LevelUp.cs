@@ -1,0 +1,15 @@
+using System;
+
+namespace S
+{
+    using MessagePack;
+    [MessagePackObject]
+    public class PerksModule_LevelUp
+        {
+        [Key((int) 1)]
+        public S.SubmarineItem item{ get; set; }
+        [Key((int) 2)]
+        public System.Int32 level{ get; set; }
+        
+    }
+}

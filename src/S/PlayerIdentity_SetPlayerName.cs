@@ -1,0 +1,13 @@
+using System;
+
+namespace S
+{
+    using MessagePack;
+    [MessagePackObject]
+    public class PlayerIdentity_SetPlayerName
+        {
+        [Key((int) 1)]
+        public System.String name{ get; set; }
+        
+    }
+}

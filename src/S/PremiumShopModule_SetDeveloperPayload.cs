@@ -1,0 +1,13 @@
+using System;
+
+namespace S
+{
+    using MessagePack;
+    [MessagePackObject]
+    public class PremiumShopModule_SetDeveloperPayload
+        {
+        [Key((int) 1)]
+        public System.String developerPayload{ get; set; }
+        
+    }
+}
