@@ -2,7 +2,6 @@ using MessagePack;
 using DraviBex.Serialization;
 using DraviBex.SharedLogic.Modules;
 using DraviBex.SharedLogicBase;
-using DraviBex.Utils;
 using System.Collections.Generic;
 using UnityDI;
 

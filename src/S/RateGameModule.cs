@@ -1,7 +1,6 @@
 using MessagePack;
 using DraviBex.Serialization;
 using DraviBex.SharedLogicBase;
-using DraviBex.Utils;
 
 namespace S
 {

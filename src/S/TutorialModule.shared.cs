@@ -1,5 +1,4 @@
 using MessagePack;
-using DraviBex.Logging;
 using DraviBex.Serialization;
 using UnityDI;
 using DraviBex.SharedLogicBase;

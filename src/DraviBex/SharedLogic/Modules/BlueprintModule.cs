@@ -136,3 +136,47 @@ namespace S
 		public string itemId { get; set; }
 	}
 }
+
+namespace S
+{
+	[MessagePackObject]
+	public class BlueprintModule_AddSubmarineMainWeaponBlueprints
+	{
+		[Key(1)]
+		public int tier { get; set; }
+		[Key(2)]
+		public int amount { get; set; }
+		[Key(3)]
+		public string source { get; set; }
+		[Key(4)]
+		public string itemId { get; set; }
+	}
+
+	[MessagePackObject]
+	public class BlueprintModule_AddSubmarineSecondWeaponBlueprints
+	{
+		[Key(1)]
+		public int tier { get; set; }
+		[Key(2)]
+		public int amount { get; set; }
+		[Key(3)]
+		public string source { get; set; }
+		[Key(4)]
+		public string itemId { get; set; }
+	}
+
+	[MessagePackObject]
+	public class BlueprintModule_AddSubmarineBlueprints
+	{
+		[Key(1)]
+		public SubmarineBlueprintType blueprintType { get; set; }
+		[Key(2)]
+		public int tier { get; set; }
+		[Key(3)]
+		public int amount { get; set; }
+		[Key(4)]
+		public string source { get; set; }
+		[Key(5)]
+		public string itemId { get; set; }
+	}
+}

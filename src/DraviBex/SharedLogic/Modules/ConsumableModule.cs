@@ -398,7 +398,7 @@ namespace DraviBex.SharedLogic.Modules
             SubmarineItem activeSub = _submarinesModule.GetActiveSubmarine();
             Refill(activeSub.SerialId);
             
-            SubmarineItem[] subs = _submarinesModule.GetAllSubmarines();
+            SubmarineItem[] subs = _submarinesModule.GetAllSubmarines().ToArray();
             foreach (SubmarineItem sub in subs)
             {
                 if (sub.SerialId == activeSub.SerialId)

@@ -12,5 +12,8 @@ namespace DraviBex.SharedLogic.Modules
     {
         [Key(0)]
         public List<int> ClaimedSeasons;
+
+        [Key(1)]
+        public long Points;
     }
 }

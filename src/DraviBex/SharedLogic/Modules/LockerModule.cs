@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DraviBex.ConcreteSharedLogic.Modules.LockerModule;
-using DraviBex.Logging;
 using DraviBex.Serialization;
 using DraviBex.SharedLogicBase;
 using S;

@@ -1,10 +1,7 @@
 using MessagePack;
-using DraviBex.ConfigHelpers.MasterConfig;
-using DraviBex.ConfigHelpers.MasterConfig.S;
 using DraviBex.Serialization;
 using DraviBex.ServerShared;
 using DraviBex.SharedLogicBase;
-using DraviBex.Utils;
 using S;
 using System;
 using UnityDI;

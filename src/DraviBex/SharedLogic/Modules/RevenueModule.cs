@@ -1,9 +1,7 @@
 using MessagePack;
-using DraviBex.ConfigHelpers.MasterConfig;
 using DraviBex.Serialization;
 using DraviBex.ServerShared;
 using DraviBex.SharedLogicBase;
-using DraviBex.Utils;
 using S;
 using System;
 using System.Collections.Generic;

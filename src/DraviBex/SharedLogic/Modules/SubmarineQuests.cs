@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DraviBex.SharedLogic;
-using DraviBex.Utils;
 using S;
 using UnityDI;
 

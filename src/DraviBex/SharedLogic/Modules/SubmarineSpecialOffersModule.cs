@@ -763,3 +763,23 @@ namespace DraviBex.SharedLogic.Modules
 		}
 	}
 }
+
+namespace S
+{
+	[MessagePack.MessagePackObject(false)]
+	public class SubmarineSpecialOffersModule_UnlockOfferType
+	{
+		[MessagePack.Key(1)]
+		public string type { get; set; }
+	}
+
+	[MessagePack.MessagePackObject(false)]
+	public class SubmarineSpecialOffersModule_AddLagueOffer
+	{
+	}
+
+	[MessagePack.MessagePackObject(false)]
+	public class SubmarineSpecialOffersModule_UpdateOffers
+	{
+	}
+}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DraviBex.Logging;
 using DraviBex.Serialization;
 using UnityDI;
 using S;

@@ -586,7 +586,7 @@ namespace DraviBex.SharedLogic.Modules
             }
 
             var basicStats = new SubmarineStats((SubmarineStats)submarineDef);
-            var perksStats = _perksModule.GetPerksBuffs(submarineitem);
+            var perksStats = _perksModule.GetPerksBuffs(submarineitem, 0);
             var coeffStats = new SubmarineStats(1) + upgradeStats + perksStats;
             return basicStats * coeffStats;
         }
