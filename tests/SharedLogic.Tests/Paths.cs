@@ -1,19 +1,14 @@
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace SharedLogic.Tests
 {
     internal static class Paths
     {
-        /// <summary>A path in the repository, found from the test's output folder upwards.</summary>
-        public static string Repo(string relative)
+        /// <summary>A path in the repository, found from this source file's place in it.</summary>
+        public static string Repo(string relative, [CallerFilePath] string here = "")
         {
-            var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "SharedLogic.slnx")))
-            {
-                dir = dir.Parent;
-            }
-
-            return Path.Combine(dir.FullName, relative);
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", relative));
         }
     }
 }
