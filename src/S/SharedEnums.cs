@@ -10,6 +10,7 @@ namespace S
     public enum EnergyType
     {
         Battle,
+        Survival,
     }
 
     /// <summary>

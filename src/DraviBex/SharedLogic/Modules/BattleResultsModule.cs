@@ -353,7 +353,7 @@ namespace DraviBex.SharedLogic.Modules
 			if (battleResult.GameMode == (int) GameMode.Survive)
 			{
 				var allDefs = _surviveRewardsDefDict.Values;
-				var defsFilter = allDefs.Where((rewardDef) => battleResult.MyTeamScore > rewardDef.MinScore);
+				var defsFilter = allDefs.Where((rewardDef) => battleResult.MyTeamScore >= rewardDef.MinScore);
 				return (decimal) defsFilter.Last().Silver;
 			}
 			return (decimal)(battleResult.Win ? def.BaseMoneyWin : def.BaseMoneyLose);
@@ -381,7 +381,7 @@ namespace DraviBex.SharedLogic.Modules
 			if (battleResult.GameMode == (int) GameMode.Survive)
 			{
 				var allDefs = _surviveRewardsDefDict.Values;
-				var defsFilter = allDefs.Where((rewardDef) => battleResult.MyTeamScore > rewardDef.MinScore);
+				var defsFilter = allDefs.Where((rewardDef) => battleResult.MyTeamScore >= rewardDef.MinScore);
 				return (decimal) defsFilter.Last().LeaguePoints;
 			}
 			var subamrine = _submarinesModule.GetSubmarineDef(battleResult.submarineId);
@@ -393,7 +393,7 @@ namespace DraviBex.SharedLogic.Modules
 			if (battleResult.GameMode == (int) GameMode.Survive)
 			{
 				var allDefs = _surviveRewardsDefDict.Values;
-				var defsFilter = allDefs.Where((rewardDef) => battleResult.MyTeamScore > rewardDef.MinScore);
+				var defsFilter = allDefs.Where((rewardDef) => battleResult.MyTeamScore >= rewardDef.MinScore);
 				return (decimal) defsFilter.Last().Experience;
 			}
 			return (decimal)(battleResult.Win ? def.BaseExpWin : def.BaseExpLose);
