@@ -585,7 +585,7 @@ namespace DraviBex.SharedLogic.Modules
 					"CapturePoints", battleResult.CpCapturedCount * (float) def.PerfKoef * (float) Base(def, battleResult)
 				},
 				{
-					"Modules", (battleResult.UsedModules + battleResult.UsedTorpedoes) * (float) Base(def, battleResult) * (float) def.PerfKoef
+					"Modules", (battleResult.UsedModules + battleResult.UsedTorpedoes) * (float) Base(def, battleResult) * (float) def.ModuleKoef
 				},
 				{
 					"ExpEmblem", (float) CalculateWeightExpKoeff(EmblemExpKoef(battleResult), def, battleResult)
@@ -600,7 +600,7 @@ namespace DraviBex.SharedLogic.Modules
 					"ExpPremium", CalculateExperience(def, battleResult) - (CalculateExperience(def, battleResult) / (float)PremExpKoef())
 				},
 				{
-					"MoneyBase", (float) Base(def, battleResult)
+					"MoneyBase", (float) MoneyBase(def, battleResult)
 				},
 				{
 					"MoneyBattle", (float) CalculateWeightMoneyKoeff(BattleKoeff(battleResult), def, battleResult)

@@ -149,7 +149,7 @@ namespace DraviBex.SharedLogic.Modules
             int submersSlotsLimit = GetSlotLimit(slotType, def);
             int equipedAmountOfDifferentTypes = equipedModulesSlots.Count(a => a == slotType);
 
-            canBeIn = Math.Min(submersSlotsLimit, modules.Length);
+            canBeIn = Math.Min(submersSlotsLimit - hasInSub, modules.Length);
             for (int i = 0; i < canBeIn; i++)
             {
                 ConsumableModuleItem module = modules[i];

@@ -82,11 +82,11 @@ namespace DraviBex.SharedLogic.Modules
 					var defML = GetDefByLevel(i);
 					_rewardsModule.GiveReward(defML.LevelUpRewardId);
 				
-					OnLevelUpInternal?.Invoke( Level );
-					OnLevelUp.Schedule(CommandTimestamp, Level);
+					OnLevelUpInternal?.Invoke( i );
+					OnLevelUp.Schedule(CommandTimestamp, i);
 				
 					UpdateModifierDef(i);
-					AddLevelToClaim(Level);
+					AddLevelToClaim(i);
 				}
 			}
 			

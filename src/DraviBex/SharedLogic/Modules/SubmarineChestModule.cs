@@ -235,7 +235,7 @@ namespace DraviBex.SharedLogic.Modules
             var emblems = _moduleDefs.Where(m => m.Type == ConsumableModuleType.Emblem).ToList();
             
             var def = GetRewardConsumableDef(rewardDef.Rarity, chestRewardModifierDef.emblemTierMin,
-                                             chestRewardModifierDef.emblemTierMin,
+                                             chestRewardModifierDef.emblemTierMax,
                                              (decimal) chestRewardModifierDef.maxTierChance, emblems);;
             rewardDef.Tier = def.Tier;
             rewardDef.ItemId = def.Id;

@@ -299,6 +299,7 @@ namespace DraviBex.SharedLogic.Modules
                     ++submarineCount;
                 }
             }
+            submarineCount += _storageModule.RemoveItem(submarine.SerialId);
             if (submarineCount != 1)
             {
                 return;
