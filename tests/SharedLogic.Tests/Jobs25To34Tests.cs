@@ -23,19 +23,21 @@ namespace SharedLogic.Tests
         {
             var core = TestGame.NewCore();
             var offers = core.GetModule<SubmarineSpecialOffersModule>();
+            var trophyIds = TestGame.LoadDefs().OfferDefs.Where(d => d.OfferType == OfferType.Trophy).Select(d => d.Id).ToList();
 
             core.Run(new SubmarineSpecialOffersModule_UpdateOffers(), Start);
             core.Run(new SubmarineSpecialOffersModule_UnlockOfferType { type = "West" }, Start);
             core.Run(new SubmarineSpecialOffersModule_AddLagueOffer(), Start);
 
             Assert.Equal(new[] { OfferType.Starter, OfferType.Regular, OfferType.West }, offers.GetUnlockOffersType);
-            Assert.Equal(new[] { "offer_boat", "offer_starter", "offer_regular", "offer_west", "offer_trophy_1" },
+            var leagueOffer = Assert.Single(offers.GetCurrentOffers, o => trophyIds.Contains(o.OfferId)).OfferId;
+            Assert.Equal(new[] { "offer_boat", "offer_starter", "offer_regular", "offer_west", leagueOffer },
                 offers.GetCurrentOffers.Select(o => o.OfferId));
             Assert.True(offers.HasLeagueOffer());
 
             // the trophy offer lasts 86400 s, the West one 172800 s
             core.Run(new SubmarineSpecialOffersModule_UpdateOffers(), Start.AddDays(1));
-            Assert.Equal(new[] { "offer_starter", "offer_trophy_1" },
+            Assert.Equal(new[] { "offer_starter", leagueOffer },
                 offers.GetCurrentOffers.Where(o => o.IsView).Select(o => o.OfferId));
             Assert.False(offers.HasLeagueOffer());
         }

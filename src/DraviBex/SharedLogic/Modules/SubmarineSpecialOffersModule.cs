@@ -212,7 +212,7 @@ namespace DraviBex.SharedLogic.Modules
 		internal void AddLagueOffer()
 		{
 			var offersLegue = _offerDefs.FindAll(a => a.OfferType == OfferType.Trophy);
-			var randomInd = _randomModule.RandomInt(0, offersLegue.Count - 1);
+			var randomInd = _randomModule.RandomInt(0, offersLegue.Count);
 			AddOfferId(offersLegue[randomInd].Id);
 		}
 
