@@ -134,5 +134,19 @@ namespace SharedLogic.Tests
             core.Run(new S.RateGameModule_NeverRateGame(), T);
             Assert.False(rate.IsOfferToRateGame(100, 5));
         }
+
+        [Fact]
+        public void DefaultWeekZeroIsNotCheckedAsAPlayedEvent()
+        {
+            var profile = new S.UserProfile { PlayerId = "player-1" };
+            var core = new SharedLogicCore(profile, TestGame.LoadDefs());
+            core.Run(new S.QuestModule_IncrementQuestById { questId = "w0_win", delta = 10 }, T);
+            core.Run(new S.QuestModule_IncrementQuestById { questId = "w0_exp", delta = 2000 }, T);
+
+            core.Run(new S.QuestEventsModule_UpdateEvent(), T);
+
+            var state = MessagePackSerializer.Deserialize<QuestEventsModuleState>(profile.ModuleStates["SubmarineQuestEvents"]);
+            Assert.Empty(state.UnclamedEvent);
+        }
     }
 }

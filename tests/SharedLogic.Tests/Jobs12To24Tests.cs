@@ -188,8 +188,10 @@ namespace SharedLogic.Tests
             core.Run(new S.QuestEventsModule_UpdateEvent(), T.AddDays(14));
 
             Assert.False(events.IsCliamReward);
+            // week 105662 is group 0 again, with no play: the Weekly quests started over
+            core.Run(new S.QuestEventsModule_UpdateEvent(), T.AddDays(21));
             var state = MessagePackSerializer.Deserialize<QuestEventsModuleState>(profile.ModuleStates["SubmarineQuestEvents"]);
-            Assert.Equal(105662, state.WeekIndex);
+            Assert.Equal(105663, state.WeekIndex);
             Assert.Equal(new[] { 105660 }, state.UnclamedEvent);
         }
 

@@ -47,7 +47,8 @@ namespace DraviBex.SharedLogic.Modules
         internal abstract void CheckUnclamedReward(int weekIndex);
 
         /// <summary>
-        /// On a new week, checks the last week's reward, then moves on to the new week, unclaimed.
+        /// On a new week, checks the last week's reward and starts the Weekly quests over, then moves
+        /// on to the new week, unclaimed. The default week 0 is no event: nothing is checked.
         /// </summary>
         [SharedCommand("Обновить недельный евент")]
         internal void UpdateEvent()
@@ -58,7 +59,12 @@ namespace DraviBex.SharedLogic.Modules
                 return;
             }
 
-            CheckUnclamedReward(State.WeekIndex);
+            if (State.WeekIndex != 0)
+            {
+                CheckUnclamedReward(State.WeekIndex);
+                _questModule.RestartQuestsByClass("Weekly");
+            }
+
             State.WeekIndex = weekIndex;
             State.CliamReward = false;
         }

@@ -137,6 +137,12 @@ namespace DraviBex.SharedLogic.Modules
                 .ToList();
         }
 
+        /// <summary>Starts the quests of that class over: the next progress gives them again.</summary>
+        internal void RestartQuestsByClass(string questClass)
+        {
+            _questStates.RemoveAll(a => _questDefsDictionary[a.Id].QuestClass == questClass);
+        }
+
         private void IncrementQuests(Func<QuestState, bool> questChecker, int increment)
         {
             GiveAvailableQuests();
