@@ -231,6 +231,36 @@ namespace SharedLogic.Tests
             }
         }
 
+        [Fact]
+        public void LegacyStoreHoldingOnlyThePlayerIdIsMigrated()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "jobs25-" + Guid.NewGuid().ToString("N"));
+            var previousFolder = StorageSettings.DefaultFolder;
+            var previousContainer = ContainerHolder.Container;
+            try
+            {
+                StorageSettings.DefaultFolder = folder;
+                new DraviBex.SaveSystem.FileSystemStorage.Storage(folder).SetString("PlayerId", "legacy-player");
+                ContainerHolder.Container = new Container();
+                StorageInitializer.TryInitStorage();
+                var storage = ContainerHolder.Container.Resolve<IStorage>(null);
+
+                Assert.Equal("legacy-player", storage.GetString("PlayerId", string.Empty));
+                Assert.Null(storage.UserProfile);
+                Assert.Equal(0, storage.LastCommandSerial);
+            }
+            finally
+            {
+                ContainerHolder.Container = previousContainer;
+                StorageSettings.DefaultFolder = previousFolder;
+                SqliteConnection.ClearAllPools();
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
         private static SpecialOfferState Offer(SubmarineSpecialOffersModule offers, string offerId)
         {
             return offers.GetCurrentOffers.Single(o => o.OfferId == offerId);

@@ -28,10 +28,14 @@ namespace DraviBex.SaveSystem.FileSystemStorage
 			return new Storage(StorageSettings.DefaultFolder);
 		}
 
-		/// <summary>True when there is no profile file and no command file; strings do not count.</summary>
+		/// <summary>True when there is no profile file, no command file and no string file.</summary>
 		public bool IsStorageEmpty
 		{
-			get { return !File.Exists(_profilePath) && ReadSerials().Count == 0; }
+			get
+			{
+				return !File.Exists(_profilePath) && ReadSerials().Count == 0
+					&& !(Directory.Exists(_prefsFolder) && Directory.GetFiles(_prefsFolder, "*.txt").Length > 0);
+			}
 		}
 
 		/// <summary>Does nothing: each write is its own file.</summary>
