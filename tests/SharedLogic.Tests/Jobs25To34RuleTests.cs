@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Billing;
 using DraviBex.SaveSystem;
 using DraviBex.ServerShared;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
-using Microsoft.Data.Sqlite;
 using S;
 using UnityDI;
 using Xunit;
@@ -194,12 +192,8 @@ namespace SharedLogic.Tests
         [Fact]
         public void StorageMigrationLeavesAFilledSqliteStoreAlone()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "jobs25-" + Guid.NewGuid().ToString("N"));
-            var previousFolder = StorageSettings.DefaultFolder;
-            var previousContainer = ContainerHolder.Container;
-            try
+            TestGame.InSaveFolder(folder =>
             {
-                StorageSettings.DefaultFolder = folder;
                 var legacy = new DraviBex.SaveSystem.FileSystemStorage.Storage(folder);
                 legacy.UserProfile = new UserProfile { Version = 1, PlayerId = "legacy-player" };
                 legacy.AddCommand(SharedLogicCore.MakeCommand(new TutorialModule_SetStep { stepId = 3 }, Start));
@@ -218,28 +212,14 @@ namespace SharedLogic.Tests
                 Assert.Equal("legacy-player", storage.UserProfile.PlayerId);
                 Assert.Equal(2, storage.LastCommandSerial);
                 Assert.Equal("legacy-player", storage.GetString("PlayerId", string.Empty));
-            }
-            finally
-            {
-                ContainerHolder.Container = previousContainer;
-                StorageSettings.DefaultFolder = previousFolder;
-                SqliteConnection.ClearAllPools();
-                if (Directory.Exists(folder))
-                {
-                    Directory.Delete(folder, true);
-                }
-            }
+            });
         }
 
         [Fact]
         public void LegacyStoreHoldingOnlyThePlayerIdIsMigrated()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "jobs25-" + Guid.NewGuid().ToString("N"));
-            var previousFolder = StorageSettings.DefaultFolder;
-            var previousContainer = ContainerHolder.Container;
-            try
+            TestGame.InSaveFolder(folder =>
             {
-                StorageSettings.DefaultFolder = folder;
                 new DraviBex.SaveSystem.FileSystemStorage.Storage(folder).SetString("PlayerId", "legacy-player");
                 ContainerHolder.Container = new Container();
                 StorageInitializer.TryInitStorage();
@@ -248,17 +228,7 @@ namespace SharedLogic.Tests
                 Assert.Equal("legacy-player", storage.GetString("PlayerId", string.Empty));
                 Assert.Null(storage.UserProfile);
                 Assert.Equal(0, storage.LastCommandSerial);
-            }
-            finally
-            {
-                ContainerHolder.Container = previousContainer;
-                StorageSettings.DefaultFolder = previousFolder;
-                SqliteConnection.ClearAllPools();
-                if (Directory.Exists(folder))
-                {
-                    Directory.Delete(folder, true);
-                }
-            }
+            });
         }
 
         private static SpecialOfferState Offer(SubmarineSpecialOffersModule offers, string offerId)

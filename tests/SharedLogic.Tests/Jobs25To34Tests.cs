@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using DraviBex.SaveSystem;
 using DraviBex.SharedLogic;
 using DraviBex.SharedLogic.Modules;
 using MessagePack;
-using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using PlanetCommanderPlugin.DataTypes;
 using S;
@@ -207,12 +205,8 @@ namespace SharedLogic.Tests
         [Fact]
         public void Job32_SaveSystem_LegacyStoreIsCopiedIntoEmptySqliteStore()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "jobs25-" + Guid.NewGuid().ToString("N"));
-            var previousFolder = StorageSettings.DefaultFolder;
-            var previousContainer = ContainerHolder.Container;
-            try
+            TestGame.InSaveFolder(folder =>
             {
-                StorageSettings.DefaultFolder = folder;
                 var profile = new UserProfile { PlayerId = "legacy-player" };
                 new SharedLogicCore(profile, TestGame.LoadDefs());
                 var step = SharedLogicCore.MakeCommand(new TutorialModule_SetStep { stepId = 3 }, Start);
@@ -235,17 +229,7 @@ namespace SharedLogic.Tests
                 Assert.Equal(new[] { step.CommandId, chapter.CommandId }, commands.Select(c => c.CommandId));
                 Assert.Equal(chapter.CommandData, commands[1].CommandData);
                 Assert.Equal("legacy-player", storage.GetString("PlayerId", string.Empty));
-            }
-            finally
-            {
-                ContainerHolder.Container = previousContainer;
-                StorageSettings.DefaultFolder = previousFolder;
-                SqliteConnection.ClearAllPools();
-                if (Directory.Exists(folder))
-                {
-                    Directory.Delete(folder, true);
-                }
-            }
+            });
         }
 
         [Fact]

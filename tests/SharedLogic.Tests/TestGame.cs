@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using DraviBex.SaveSystem;
 using DraviBex.ServerClientUtils;
 using DraviBex.SharedLogic;
+using Microsoft.Data.Sqlite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using UnityDI;
 using Xunit;
 
 // The container of UnityDI is shared by the whole program, so tests that register in it don't run
@@ -48,6 +51,32 @@ namespace SharedLogic.Tests
         public static void Run(this SharedLogicCore core, object command, DateTime time)
         {
             core.ProcessCommand<object>(SharedLogicCore.MakeCommand(command, time));
+        }
+
+        /// <summary>
+        /// Runs the body with a new temporary folder as the save folder, then puts back the save
+        /// folder and the container and deletes the folder.
+        /// </summary>
+        public static void InSaveFolder(Action<string> body)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "save-" + Guid.NewGuid().ToString("N"));
+            var previousFolder = StorageSettings.DefaultFolder;
+            var previousContainer = ContainerHolder.Container;
+            try
+            {
+                StorageSettings.DefaultFolder = folder;
+                body(folder);
+            }
+            finally
+            {
+                ContainerHolder.Container = previousContainer;
+                StorageSettings.DefaultFolder = previousFolder;
+                SqliteConnection.ClearAllPools();
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
         }
     }
 }
