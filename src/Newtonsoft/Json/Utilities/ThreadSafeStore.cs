@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Newtonsoft.Json.Utilities
 {
@@ -41,8 +42,9 @@ namespace Newtonsoft.Json.Utilities
             TValue newValue = _creator.Invoke(key);
             lock (_lock) {
                 if (_store == null) {
-                    _store = new Dictionary<TKey, TValue>();
-                    _store[key] = newValue;
+                    Dictionary<TKey, TValue> store = new Dictionary<TKey, TValue>();
+                    store[key] = newValue;
+                    Volatile.Write(ref _store, store);
                 } else {
                     if (_store.TryGetValue(key, out var value)) {
                         return value;
@@ -50,7 +52,7 @@ namespace Newtonsoft.Json.Utilities
                     // Copy, then swap, so threads reading the old dictionary are unaffected.
                     Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>((IDictionary<TKey, TValue>)_store);
                     dictionary[key] = newValue;
-                    _store = dictionary;
+                    Volatile.Write(ref _store, dictionary);
                 }
                 return newValue;
             }
