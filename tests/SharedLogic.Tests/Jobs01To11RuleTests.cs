@@ -52,6 +52,30 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void BattleRewardBreakdownAddsUpToTheMoneyPaid()
+        {
+            var core = TestGame.NewCore();
+
+            // 200 * 1.5 from the emblem * 1.2 from the score
+            var win = End(core, "win", MatchResult.Win, 0, 30, 10, 1.5f);
+            Assert.Equal(360, win.Money);
+            var parts = core.GetModule<BattleResultsModule>().FullBattleReward;
+            Assert.Equal(200f, parts["MoneyBase"]);
+            Assert.Equal(360f, parts.Where(p => p.Key.StartsWith("Money")).Sum(p => p.Value), 3);
+        }
+
+        [Fact]
+        public void BlueprintRewardWithoutTierTakesAnOwnedTierWhenEverySubmarineIsFullyUpgraded()
+        {
+            var core = TestGame.NewCore();
+            var submarine = core.GetModule<SubmarinesModule>().GetSubmarine(0);
+            submarine.HullLevel = submarine.EngineLevel = submarine.MainWeaponLevel = submarine.SecondWeaponLevel = 5;
+
+            var reward = TestGame.LoadDefs().ChestsRewardDefDict["cr_bp_any"];
+            Assert.Equal(1, core.GetModule<SubmarineChestModule>().SetupReward(reward).Tier);
+        }
+
+        [Fact]
         public void EnergyRefillsOnePointPerDurationUpToTheMaximum()
         {
             var core = TestGame.NewCore();
@@ -63,6 +87,8 @@ namespace SharedLogic.Tests
             Assert.Equal(3, energy.GetCurrentAmount(EnergyType.Battle, Start.AddSeconds(600)));
             Assert.Equal(4, energy.GetCurrentAmount(EnergyType.Battle, Start.AddSeconds(1200)));
             Assert.Equal(5, energy.GetCurrentAmount(EnergyType.Battle, Start.AddSeconds(1800)));
+            // at 900 s one point has come back: the next at 1200 s, the last at 1800 s
+            Assert.Equal(TimeSpan.FromSeconds(900), energy.TimeToFullTank(EnergyType.Battle, Start.AddSeconds(900)));
             Assert.Equal(5, energy.GetCurrentAmount(EnergyType.Battle, Start.AddHours(10)));
             Assert.Equal(0, energy.GetCurrentAmount(EnergyType.Survival, Start.AddSeconds(1199)));
             Assert.Equal(1, energy.GetCurrentAmount(EnergyType.Survival, Start.AddSeconds(1200)));
@@ -188,7 +214,7 @@ namespace SharedLogic.Tests
             Assert.Equal(new[] { "level_2" }, saved.UnlockedLockers);
         }
 
-        private static BattleResult End(SharedLogicCore core, string matchId, MatchResult outcome, int gameMode, int myScore, int enemyScore)
+        private static BattleResult End(SharedLogicCore core, string matchId, MatchResult outcome, int gameMode, int myScore, int enemyScore, float moneyMultiplier = 1)
         {
             var local = new PlayerScores { id = 1, isLocalPlayer = true, kills = 2, assists = 2, cpCapturedCount = 1, modulesUsed = 1, consumableMissilesUsed = 1 };
             var result = new BattleResult
@@ -197,7 +223,7 @@ namespace SharedLogic.Tests
                 Win = outcome == MatchResult.Win,
                 FatigueMultiplier = 1,
                 XpMultiplier = 1,
-                MoneyMultiplier = 1,
+                MoneyMultiplier = moneyMultiplier,
                 TrophyMultiplier = 1,
                 submarineId = "sub_east_1",
                 GameMode = gameMode,

@@ -260,10 +260,10 @@ namespace SharedLogic.Tests
             Assert.False(core.GetModule<LockerModule>().IsLocked("level_2"));
 
             core.Run(new ExperienceModule_SetLevel { level = 3 }, Start);
-            Assert.Equal(450, experience.Exp);
+            Assert.Equal(300, experience.Exp);
             Assert.Equal(3, experience.Level);
 
-            core.Run(new ExperienceModule_AddExperience { delta = 550 }, Start);
+            core.Run(new ExperienceModule_AddExperience { delta = 700 }, Start);
             Assert.Equal(1000, experience.Exp);
             // the last row caps Level: the table's rows count less one
             Assert.Equal(4, experience.Level);

@@ -136,6 +136,34 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void LevelAndUpgradeQuestsGainOnlyUpToTheFirstQuestsTarget()
+        {
+            // a second quest of each type, with a larger target than q_level's and q_upgrade's 3
+            var defs = TestGame.LoadDefs();
+            foreach (var def in new[]
+            {
+                new QuestDef { Id = "w_level", QuestType = "reach_level", QuestClass = "Weekly", Amount = 10 },
+                new QuestDef { Id = "w_upgrade", QuestType = "upgrade_boat", QuestClass = "Weekly", Amount = 10 },
+            })
+            {
+                defs.QuestDefs.Add(def);
+                defs.QuestDefDict[def.Id] = def;
+            }
+            var core = new SharedLogicCore(new S.UserProfile { PlayerId = "player-1" }, defs);
+            var quests = core.GetModule<SubmarineQuests>();
+
+            core.Run(new S.ExperienceModule_AddExperience { delta = 300 }, T);
+            core.Run(new S.MoneyModule_BuyMoneyPacket { packetId = "bank_soft_10000" }, T);
+            core.Run(new S.BlueprintModule_AddSubmarineHullBlueprints { tier = 1, amount = 6 }, T);
+            core.Run(new S.SubmarineUpgradesModule_TryUpgradeHull { slotIndex = 0 }, T);
+            core.Run(new S.SubmarineUpgradesModule_TryUpgradeHull { slotIndex = 0 }, T);
+
+            // player level 3, boat level 3: levels 2 and 3 add 2 and then 1
+            Assert.Equal(new Dictionary<int, int> { { 10, 3 } }, quests.GetCompletedByType(d => d.Id == "w_level"));
+            Assert.Equal(new Dictionary<int, int> { { 10, 3 } }, quests.GetCompletedByType(d => d.Id == "w_upgrade"));
+        }
+
+        [Fact]
         public void DefaultWeekZeroIsNotCheckedAsAPlayedEvent()
         {
             var profile = new S.UserProfile { PlayerId = "player-1" };

@@ -57,6 +57,30 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
+        public void AvailableRouletteOfferIsItsLiveCopyNotTheEndedOne()
+        {
+            // with the seed of "player-9" the first two tries at hull level 3 fail, and each
+            // failure offers offer_roulette_1
+            var core = TestGame.NewCore("player-9");
+            var offers = core.GetModule<SubmarineSpecialOffersModule>();
+            core.Run(new MoneyModule_BuyMoneyPacket { packetId = "bank_soft_10000" }, Start);
+            core.Run(new BlueprintModule_AddSubmarineHullBlueprints { tier = 1, amount = 24 }, Start);
+            core.Run(new SubmarineSpecialOffersModule_UpdateOffers(), Start);
+            for (var i = 0; i < 3; i++)
+            {
+                core.Run(new SubmarineUpgradesModule_TryUpgradeHull { slotIndex = 0 }, Start);
+            }
+
+            // a day later offer_starter and the first roulette copy have ended
+            var day = Start.AddDays(1);
+            core.Run(new SubmarineSpecialOffersModule_UpdateOffers(), day);
+            core.Run(new SubmarineUpgradesModule_TryUpgradeHull { slotIndex = 0 }, day);
+
+            var available = offers.GetAvailableOffer();
+            Assert.Equal(("offer_roulette_1", day.Ticks, false), (available.OfferId, available.AddTimestamp, available.IsView));
+        }
+
+        [Fact]
         public void FatigueRisesAfterDurabilityUpToMaxAndFallsOneLevelPerItsTime()
         {
             var core = TestGame.NewCore();
@@ -156,6 +180,32 @@ namespace SharedLogic.Tests
             Assert.Equal((3, 0f), (subs.GetSubmarine(0).HullLevel, subs.GetSubmarine(0).UpgradeChanceAdd));
             // 100 + 150 for levels 1 and 2, then 200 for each of the three tries at level 3
             Assert.Equal(10000 - 850, core.GetModule<MoneyModule>().GetAmount(MoneyType.MoneyTypeIngame));
+        }
+
+        [Fact]
+        public void UpgradeIsRefusedUnpaidAndRollsWithTheUpgradedSubmarinesChance()
+        {
+            var core = TestGame.NewCore();
+            var subs = core.GetModule<SubmarinesModule>();
+            var blueprints = core.GetModule<BlueprintModule>();
+            core.Run(new BlueprintModule_AddSubmarineHullBlueprints { tier = 1, amount = 2 }, Start);
+
+            // no money, then fewer than 2 + 1 blueprints, then a negative count
+            core.Run(new SubmarineUpgradesModule_TryUpgradeHull { slotIndex = 0 }, Start);
+            core.Run(new MoneyModule_BuyMoneyPacket { packetId = "bank_soft_10000" }, Start);
+            core.Run(new SubmarineUpgradesModule_TryUpgradeHull { slotIndex = 0, blueprintsCount = 1 }, Start);
+            core.Run(new SubmarineUpgradesModule_TryUpgradeHull { slotIndex = 0, blueprintsCount = -2 }, Start);
+            Assert.Equal(0, subs.GetSubmarine(0).HullLevel);
+            Assert.Equal(2, blueprints.GetSubmarineBlueprintsAmount(SubmarineBlueprintType.Hull, 1));
+            Assert.Equal(10000, core.GetModule<MoneyModule>().GetAmount(MoneyType.MoneyTypeIngame));
+
+            // the active submarine's hull is at its last level; the one in slot 1 is upgraded
+            subs.GetSubmarine(0).HullLevel = 5;
+            core.Run(new MoneyModule_BuyMoneyPacket { packetId = "bank_hard_100" }, Start);
+            core.Run(new SubmarinesModule_BuyNextSlot(), Start);
+            core.Run(new SubmarinesModule_BuyAndEquipSubmarine { submarineDefId = "sub_west_1", slotIndex = 1 }, Start);
+            core.Run(new SubmarineUpgradesModule_TryUpgradeHull { slotIndex = 1 }, Start);
+            Assert.Equal(1, subs.GetSubmarine(1).HullLevel);
         }
 
         [Fact]

@@ -542,8 +542,8 @@ namespace DraviBex.SharedLogic.Modules
 
 
 			var summKoeff = RepairKoef(battleResult) - 1
-			  + (PerkExpKoef() - 1)
-			  + (EmblemExpKoef(battleResult) - 1)
+			  + (PerkMoneyKoef() - 1)
+			  + (EmblemMoneyKoef(battleResult) - 1)
 			  + (BattleKoeff(battleResult) - 1);
 
 			var proc = summKoeff == 0 ? 0 : (koeff - 1) * 100 / summKoeff;

@@ -92,7 +92,7 @@ namespace DraviBex.SharedLogic.Modules
 		
 		public TimeSpan TimeToFullTank(EnergyType energyType, DateTime time)
 		{
-			var missingEnergy = LordaraMathf.Max(EmptyEnergyAmount(energyType) - 1, 0);
+			var missingEnergy = LordaraMathf.Max(EmptyEnergyAmount(energyType, time) - 1, 0);
 			
 			var missingTime = missingEnergy * OnePointRefillDuration(energyType).TotalSeconds;
 
@@ -202,9 +202,9 @@ namespace DraviBex.SharedLogic.Modules
 			return time - lastSpentTime;
 		}
 
-		private int EmptyEnergyAmount(EnergyType energyType)
+		private int EmptyEnergyAmount(EnergyType energyType, DateTime time)
 		{
-			return MaxEnergy(energyType) - GetEnergyState(energyType).Amount;
+			return MaxEnergy(energyType) - GetCurrentAmount(energyType, time);
 		}
 	}
 }

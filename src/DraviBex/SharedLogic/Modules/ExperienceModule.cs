@@ -104,7 +104,7 @@ namespace DraviBex.SharedLogic.Modules
 		internal void SetLevel(int level)
 		{
 			var lvlDef = GetDefByLevel(level);
-			AddExperience(lvlDef.Experience);
+			AddExperience(lvlDef.Experience - Exp);
 		}
 
 		[SharedCommand("Отметить что забрали награду за уровень")]

@@ -165,7 +165,7 @@ namespace DraviBex.SharedLogic.Modules
                 int max = 0;
                 foreach (var submarine in openedSubmarines)
                 {
-                    if (SubmarineAtMaxLevel(submarine)) continue;
+                    if (SubmarineAtMaxLevel(submarine) && !openedSubmarines.All(SubmarineAtMaxLevel)) continue;
                     var def = _submarinesDefsDict[submarine.ItemId];
                     min = LordaraMathf.Min(def.Tier, min);
                     max = LordaraMathf.Max(def.Tier, max);

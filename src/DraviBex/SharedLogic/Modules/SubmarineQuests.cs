@@ -68,14 +68,15 @@ namespace DraviBex.SharedLogic.Modules
             
             // Below the target, only the levels not yet counted are added. At or past it, the
             // increment is enough to reach the target. For example, with target 5 and 2 completed,
-            // level 4 adds 2 and level 7 adds 3.
+            // level 4 adds 2 and level 7 adds 3. With no matching quest ({0,0}) the whole level is
+            // added, for the quests that the increment gives.
             if (submarineLevel < questNextLevel)
             {
                 submarineLevel -= questCurrentLevel;
             }
-            else
+            else if (questNextLevel > 0)
             {
-                submarineLevel += (questNextLevel - questCurrentLevel);
+                submarineLevel = questNextLevel - questCurrentLevel;
             }
             
             // Clamped so a level already counted never lowers progress.
@@ -117,9 +118,9 @@ namespace DraviBex.SharedLogic.Modules
             {
                 playerLevel -= questCurrentLevel;
             }
-            else
+            else if (questNextLevel > 0)
             {
-                playerLevel += (questNextLevel - questCurrentLevel);
+                playerLevel = questNextLevel - questCurrentLevel;
             }
             
             if (playerLevel < 0)

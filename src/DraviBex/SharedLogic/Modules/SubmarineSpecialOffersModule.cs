@@ -277,16 +277,15 @@ namespace DraviBex.SharedLogic.Modules
 
 		/// <summary>
 		/// Returns the boat offer id with the fewest copies in state. Example: A twice and B once
-		/// gives B. The running minimum starts at the total count and only a strictly smaller group
-		/// replaces it. So with only one distinct id the result is empty, and on ties the first
-		/// group wins.
+		/// gives B. The running minimum starts above the total count and only a strictly smaller
+		/// group replaces it, so a single distinct id is returned, and on ties the first group wins.
 		/// </summary>
 		private string GetMinCountBoatOfferInState()
 		{
 			string offerReturn = string.Empty;
 			var boatOffersIds = _offerDefs.FindAll(a => a.OfferType == OfferType.Boat).Select(x => x.Id);
 			var foundBoatInState = State.Offers.Where(a => boatOffersIds.Contains(a.OfferId));
-			int minCountBought = foundBoatInState.Count();
+			int minCountBought = foundBoatInState.Count() + 1;
 			foreach (var offers in foundBoatInState.GroupBy(a => a.OfferId))
 			{
 				if (offers.Count() < minCountBought)
@@ -444,11 +443,11 @@ namespace DraviBex.SharedLogic.Modules
 				else
 				{
 					var rouletteOffers = _offerDefs.FindAll(a => a.OfferType == OfferType.Roulette && offerId.Contains(a.Id)).Select(a => a.Id).ToList();
-					var rouletteOfferState = State.Offers.Where(o => rouletteOffers.Contains(o.OfferId)).ToList();
+					var rouletteOfferState = avalEblOffers.Where(o => rouletteOffers.Contains(o.OfferId)).ToList();
 					if (rouletteOfferState.Count > 0)
 					{
 						var offerIndex =rnd.Next( rouletteOfferState.Count);
-						return rouletteOfferState[0];
+						return rouletteOfferState[offerIndex];
 					}
 				}
 				var offerIndexElse = rnd.Next(avalEblOffers.Count);
@@ -570,12 +569,12 @@ namespace DraviBex.SharedLogic.Modules
 
 		/// <summary>
 		/// A single-use offer is never added twice. A multi-use offer is added again only once its
-		/// first state in the list is used or expired.
+		/// latest state in the list is used or expired.
 		/// </summary>
 		internal void AddOfferId(string offerId)
 		{
 			var def = _offerDefsDict[offerId];
-			var offerState = State.Offers.FirstOrDefault(opf => opf.OfferId == def.Id);
+			var offerState = State.Offers.LastOrDefault(opf => opf.OfferId == def.Id);
 			if (string.IsNullOrEmpty(offerState.OfferId) == false)
 			{
 				if (def.IsMultyUse)

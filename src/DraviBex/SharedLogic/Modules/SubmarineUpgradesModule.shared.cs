@@ -87,9 +87,9 @@ namespace DraviBex.SharedLogic.Modules
                 && _blueprintModule.SubmarineEnough(submarineUpgradeType, submarineDef.Tier, upgradeDef.PriceBlueprints);
         }
 
-        public decimal GetBlueprintChanceUpgrade(SubmarineBlueprintType submarineUpgradeType, int countBlueprints)
+        public decimal GetBlueprintChanceUpgrade(SubmarineBlueprintType submarineUpgradeType, int countBlueprints, SubmarineItem submarineItem = null)
         {
-            var submarineItem = _submarinesModule.GetActiveSubmarine();
+            submarineItem = submarineItem ?? _submarinesModule.GetActiveSubmarine();
 
             var level = GetSubmarineUpgradeLevel(submarineUpgradeType, submarineItem) + 1;
             var upgradesDef = _submarineUpgradesDefsDict[level.ToString()];
@@ -124,10 +124,14 @@ namespace DraviBex.SharedLogic.Modules
             var upgradeDef = _submarineUpgradesDefsDict[level.ToString()];
             var priceInSoft = (int) ((decimal)submarinePriceIngame * (decimal)upgradeDef.PriceSoft);
 
+            if (blueprintsCount < 0 || !_moneyModule.EnoughMoney(MoneyType.MoneyTypeIngame, priceInSoft)
+                || !_blueprintModule.SubmarineEnough(submarineUpgradeType, submarineDef.Tier, upgradeDef.PriceBlueprints + blueprintsCount))
+                return;
+
             _moneyModule.Spend(MoneyType.MoneyTypeIngame, priceInSoft, "Upgrade", "tier_" + submarineDef.Tier);
             _blueprintModule.SubmarineSpend(submarineUpgradeType, submarineDef.Tier, upgradeDef.PriceBlueprints + blueprintsCount);
 
-            var successChance = GetBlueprintChanceUpgrade(submarineUpgradeType, blueprintsCount);
+            var successChance = GetBlueprintChanceUpgrade(submarineUpgradeType, blueprintsCount, submarineItem);
             bool isSuccess = false;
 
             if (level < 3)

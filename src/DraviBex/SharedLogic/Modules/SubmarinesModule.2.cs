@@ -332,6 +332,7 @@ namespace DraviBex.SharedLogic.Modules
                 if (slot != null)
                 {
                     SetActiveSubmarine(slot.SerialId);
+                    break;
                 }
             }
         }
