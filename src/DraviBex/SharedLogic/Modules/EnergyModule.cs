@@ -154,6 +154,7 @@ namespace DraviBex.SharedLogic.Modules
 		{
 			amount = LordaraMathf.Abs(amount);
 			var currentAmount = GetCurrentAmount(energyType, CommandTimestamp);
+			var fillProgress = currentAmount < MaxEnergy(energyType) ? DurationFromLastFill(energyType, CommandTimestamp).Ticks : 0;
 
 			currentAmount -= amount;
 
@@ -163,7 +164,7 @@ namespace DraviBex.SharedLogic.Modules
 			}
 			
 			GetEnergyState(energyType).Amount = currentAmount;
-			GetEnergyState(energyType).LastSpentTimestamp = CommandTimestamp.Ticks;
+			GetEnergyState(energyType).LastSpentTimestamp = CommandTimestamp.Ticks - fillProgress;
 		}
 		
 		[SharedCommand("Восстановить энергию")]
