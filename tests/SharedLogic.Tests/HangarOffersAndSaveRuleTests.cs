@@ -12,7 +12,7 @@ using Xunit;
 
 namespace SharedLogic.Tests
 {
-    public class Jobs25To34RuleTests
+    public class HangarOffersAndSaveRuleTests
     {
         private static readonly DateTime Start = TestGame.Start;
 

@@ -12,12 +12,12 @@ using Xunit;
 
 namespace SharedLogic.Tests
 {
-    public class Jobs25To34Tests
+    public class HangarOffersAndSaveTests
     {
         private static readonly DateTime Start = TestGame.Start;
 
         [Fact]
-        public void Job25_SpecialOffers_UnlockedTypesFilledExpiredMarkedLeagueOfferAdded()
+        public void SpecialOffers_UnlockedTypesFilledExpiredMarkedLeagueOfferAdded()
         {
             var core = TestGame.NewCore();
             var offers = core.GetModule<SubmarineSpecialOffersModule>();
@@ -41,7 +41,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job26_Storage_RemoveItemReturnsCountRemoved()
+        public void Storage_RemoveItemReturnsCountRemoved()
         {
             var core = TestGame.NewCore();
             var storage = core.GetModule<StorageModule>();
@@ -57,7 +57,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job27_PremiumItemForHard_GivesRewardsAndSpendsPrice()
+        public void PremiumItemForHard_GivesRewardsAndSpendsPrice()
         {
             var core = TestGame.NewCore();
             var money = core.GetModule<MoneyModule>();
@@ -73,7 +73,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job28_SubmarineUpgrades_SpendMoneyAndBlueprintsAndRaiseLevels()
+        public void SubmarineUpgrades_SpendMoneyAndBlueprintsAndRaiseLevels()
         {
             var core = TestGame.NewCore();
             var money = core.GetModule<MoneyModule>();
@@ -110,7 +110,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job29_SubmarinesAndHangar_BuyPlaceSelectSellSlotsAndDailyBonus()
+        public void SubmarinesAndHangar_BuyPlaceSelectSellSlotsAndDailyBonus()
         {
             var core = TestGame.NewCore();
             var money = core.GetModule<MoneyModule>();
@@ -156,7 +156,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job30_Fatigue_BattlesAddWearTimeRemovesItRepairCostsAndAdsTimeIsKept()
+        public void Fatigue_BattlesAddWearTimeRemovesItRepairCostsAndAdsTimeIsKept()
         {
             var core = TestGame.NewCore();
             var money = core.GetModule<MoneyModule>();
@@ -182,7 +182,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job31_Tutorial_StateFollowsCommands()
+        public void Tutorial_StateFollowsCommands()
         {
             var profile = new UserProfile { PlayerId = "player-1" };
             var core = new SharedLogicCore(profile, TestGame.LoadDefs());
@@ -203,7 +203,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job32_SaveSystem_LegacyStoreIsCopiedIntoEmptySqliteStore()
+        public void SaveSystem_LegacyStoreIsCopiedIntoEmptySqliteStore()
         {
             TestGame.InSaveFolder(folder =>
             {
@@ -233,7 +233,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job33_MatchMessages_KeepKeyLayoutThroughMessagePack()
+        public void MatchMessages_KeepKeyLayoutThroughMessagePack()
         {
             var server = new PhotonServerMessage
             {
@@ -269,7 +269,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job34_PremiumShopDefinitionsContainer_RebuildsLookupsOfItsDefinitions()
+        public void PremiumShopDefinitionsContainer_RebuildsLookupsOfItsDefinitions()
         {
             var defs = new PremiumShopTestDefinitions();
             var keys = new PremiumShopItemDef { Id = "psi_keys", SkuId = "sku_keys" };

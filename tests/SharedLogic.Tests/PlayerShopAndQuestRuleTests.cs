@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SharedLogic.Tests
 {
-    public class Jobs12To24RuleTests
+    public class PlayerShopAndQuestRuleTests
     {
         private static readonly DateTime T = TestGame.Start;
 

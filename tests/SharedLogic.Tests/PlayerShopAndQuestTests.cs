@@ -11,12 +11,12 @@ using Xunit;
 
 namespace SharedLogic.Tests
 {
-    public class Jobs12To24Tests
+    public class PlayerShopAndQuestTests
     {
         private static readonly DateTime T = TestGame.Start;
 
         [Fact]
-        public void Job12_LoginMigrationCatchesUpQuestsSlotsAndTutorials()
+        public void LoginMigrationCatchesUpQuestsSlotsAndTutorials()
         {
             var profile = new S.UserProfile { PlayerId = "player-1" };
             var core = new SharedLogicCore(profile, TestGame.LoadDefs());
@@ -42,7 +42,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job13_MoneyPacketsAddTheirCurrencyAndAmount()
+        public void MoneyPacketsAddTheirCurrencyAndAmount()
         {
             var core = TestGame.NewCore();
             foreach (var packet in new[] { "bank_soft_10000", "bank_hard_100", "bank_hard_100", "bank_keys_10" })
@@ -57,7 +57,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job14_TestModuleCommandsChangeItsCounters()
+        public void TestModuleCommandsChangeItsCounters()
         {
             var core = TestGame.NewCore();
             core.Run(new S.MyTestModuleLogic_IncrementMoney(), T);
@@ -71,7 +71,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job15_LevelTriggerOffersPerksAndChosenPerkChangesStats()
+        public void LevelTriggerOffersPerksAndChosenPerkChangesStats()
         {
             var core = TestGame.NewCore();
             var submarines = core.GetModule<SubmarinesModule>();
@@ -92,7 +92,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job16_LegacyStateIsReplacedAndReadBackAsACopy()
+        public void LegacyStateIsReplacedAndReadBackAsACopy()
         {
             var core = TestGame.NewCore();
             core.Run(new S.PlanetCommanderStateLogic_SetState { newState = new S.LegacyUserProfile { Values = { ["gold"] = "5", ["rank"] = "2" } } }, T);
@@ -106,7 +106,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job17_PlayerIdentityCommandsSetTheirValues()
+        public void PlayerIdentityCommandsSetTheirValues()
         {
             var core = TestGame.NewCore();
             var identity = core.GetModule<PlayerIdentity>();
@@ -131,7 +131,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job18_UnpaidStorePurchaseGivesNothing()
+        public void UnpaidStorePurchaseGivesNothing()
         {
             var container = ContainerHolder.Container;
             ContainerHolder.Container = new Container();
@@ -160,7 +160,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job19_AddGoldPromoCodesAddHardCurrency()
+        public void AddGoldPromoCodesAddHardCurrency()
         {
             var core = TestGame.NewCore();
             core.Run(new S.PromoModule_UsePromo { promocode = "WELCOME", function = "add_gold", parameter = "50" }, T);
@@ -170,7 +170,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job20_WeeklyEventMovesOnRemembersUnclaimedAndRecordsClaim()
+        public void WeeklyEventMovesOnRemembersUnclaimedAndRecordsClaim()
         {
             var profile = new S.UserProfile { PlayerId = "player-1" };
             var core = new SharedLogicCore(profile, TestGame.LoadDefs());
@@ -196,7 +196,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job21_QuestsProgressPayOnceDoubleAndRerollTwiceADay()
+        public void QuestsProgressPayOnceDoubleAndRerollTwiceADay()
         {
             var profile = new S.UserProfile { PlayerId = "player-1" };
             var core = new SharedLogicCore(profile, TestGame.LoadDefs());
@@ -242,7 +242,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job22_RateGameCommandsChangeTheOffer()
+        public void RateGameCommandsChangeTheOffer()
         {
             var core = TestGame.NewCore();
             var rate = core.GetModule<RateGameModule>();
@@ -255,7 +255,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job23_RouletteSeasonAndAdsTimesAreRecorded()
+        public void RouletteSeasonAndAdsTimesAreRecorded()
         {
             var core = TestGame.NewCore();
             core.Run(new S.RouletteEventsModule_StartSeason(), T);
@@ -267,7 +267,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job24_KeysAddAndSpendAndBoxesOpen()
+        public void KeysAddAndSpendAndBoxesOpen()
         {
             var core = TestGame.NewCore();
             var roulette = core.GetModule<RouletteModule>();

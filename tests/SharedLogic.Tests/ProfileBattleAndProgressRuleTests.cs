@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SharedLogic.Tests
 {
-    public class Jobs01To11RuleTests
+    public class ProfileBattleAndProgressRuleTests
     {
         private static readonly DateTime Start = TestGame.Start;
 

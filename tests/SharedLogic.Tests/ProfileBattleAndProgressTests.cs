@@ -15,12 +15,12 @@ using Xunit;
 
 namespace SharedLogic.Tests
 {
-    public class Jobs01To11Tests
+    public class ProfileBattleAndProgressTests
     {
         private static readonly DateTime Start = TestGame.Start;
 
         [Fact]
-        public void Job01_NewProfileGetsDefaultStatesAndVersionZeroIsUpgradedOnce()
+        public void NewProfileGetsDefaultStatesAndVersionZeroIsUpgradedOnce()
         {
             var profile = new UserProfile { PlayerId = "player-1" };
             var core = new SharedLogicCore(profile, TestGame.LoadDefs());
@@ -48,7 +48,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job02_EveryPageLandsInItsListAndLookupAndAMissingPageKeepsTheOldValue()
+        public void EveryPageLandsInItsListAndLookupAndAMissingPageKeepsTheOldValue()
         {
             var pages = JObject.Parse(File.ReadAllText(Paths.Repo("data/defs.json")));
             var defs = TestGame.LoadDefs();
@@ -96,7 +96,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job03_AWinWithMatchEndPaysMoneyExperienceAndLeaguePointsOnce()
+        public void AWinWithMatchEndPaysMoneyExperienceAndLeaguePointsOnce()
         {
             var core = TestGame.NewCore();
             core.Run(new BattleResultsModule_RegisterResult { battleResult = NewResult("m1") }, Start);
@@ -120,7 +120,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job04_BlueprintCommandsPutThatManyBlueprintsOfTypeAndTierInStorage()
+        public void BlueprintCommandsPutThatManyBlueprintsOfTypeAndTierInStorage()
         {
             var core = TestGame.NewCore();
             core.Run(new BlueprintModule_AddSubmarineHullBlueprints { tier = 1, amount = 3 }, Start);
@@ -138,7 +138,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job05_ChestsDrawOneRewardPerPoolAndGiveThem()
+        public void ChestsDrawOneRewardPerPoolAndGiveThem()
         {
             var core = TestGame.NewCore();
             var common = core.Run<List<ChestsRewardDef>>(new ChestModule_GiveChestById { chestId = "chest_common" }, Start);
@@ -162,7 +162,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job06_ModulesMoveBetweenStorageAndSubmarineSlots()
+        public void ModulesMoveBetweenStorageAndSubmarineSlots()
         {
             var core = TestGame.NewCore();
             var consumables = core.GetModule<ConsumableModule>();
@@ -199,7 +199,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job07_DailyRewardIsGivenOnceADayAndTheStreakFollowsTheDays()
+        public void DailyRewardIsGivenOnceADayAndTheStreakFollowsTheDays()
         {
             var core = TestGame.NewCore();
             Assert.Equal(1, core.Run<int>(new DailyRewardModule_Refresh(), Start));
@@ -219,7 +219,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job08_EnergySpendsIsAddedForANewTypeAndIsBoughtBackForItsPrice()
+        public void EnergySpendsIsAddedForANewTypeAndIsBoughtBackForItsPrice()
         {
             var partial = TestGame.LoadDefs();
             partial.EnergyDefsList.RemoveAll(d => d.EnergyType == EnergyType.Survival);
@@ -250,7 +250,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job09_LevelRisesWithExperienceWithRewardsLockersAndLevelsToClaim()
+        public void LevelRisesWithExperienceWithRewardsLockersAndLevelsToClaim()
         {
             var core = TestGame.NewCore();
             var experience = core.GetModule<ExperienceModule>();
@@ -278,7 +278,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job10_LeaguePointsAddUpAndASeasonRewardIsGivenOnce()
+        public void LeaguePointsAddUpAndASeasonRewardIsGivenOnce()
         {
             var core = TestGame.NewCore();
             core.Run(new LeaguesModule_ScoreSL { score = 30 }, Start);
@@ -298,7 +298,7 @@ namespace SharedLogic.Tests
         }
 
         [Fact]
-        public void Job11_LockerGroupsUnlockByCommandAndPremiumAndShownSubmarinesLeaveTheNewList()
+        public void LockerGroupsUnlockByCommandAndPremiumAndShownSubmarinesLeaveTheNewList()
         {
             var core = TestGame.NewCore();
             var lockers = core.GetModule<LockerModule>();
