@@ -6,7 +6,7 @@ namespace S
     [MessagePackObject]
     public class MyTestModuleLogic_AddByDefinition
         {
-        [Key((int) 1)]
+        [Key(1)]
         public System.String id{ get; set; }
         
     }

@@ -6,9 +6,9 @@ namespace S
     [MessagePackObject]
     public class PerksModule_ChoosePerk
         {
-        [Key((int) 1)]
+        [Key(1)]
         public System.Int32 serialId{ get; set; }
-        [Key((int) 2)]
+        [Key(2)]
         public System.String perk{ get; set; }
         
     }

@@ -6,9 +6,9 @@ namespace S
     [MessagePackObject]
     public class PerksModule_LevelUp
         {
-        [Key((int) 1)]
+        [Key(1)]
         public S.SubmarineItem item{ get; set; }
-        [Key((int) 2)]
+        [Key(2)]
         public System.Int32 level{ get; set; }
         
     }

@@ -4,7 +4,7 @@ namespace S
     [MessagePackObject]
     public class PlanetCommanderStateLogic_SetState
       {
-        [Key((int) 1)]
+        [Key(1)]
         public S.LegacyUserProfile newState{ get; set; }
         
     }

@@ -6,7 +6,7 @@ namespace S
     [MessagePackObject]
     public class PlayerIdentity_ResetUserSocialName
         {
-        [Key((int) 1)]
+        [Key(1)]
         public System.String name{ get; set; }
         
     }

@@ -6,7 +6,7 @@ namespace S
     [MessagePackObject]
     public class PlayerIdentity_SetTimeZone
         {
-        [Key((int) 1)]
+        [Key(1)]
         public System.Int32 timezone{ get; set; }
         
     }

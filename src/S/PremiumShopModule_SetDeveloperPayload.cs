@@ -6,7 +6,7 @@ namespace S
     [MessagePackObject]
     public class PremiumShopModule_SetDeveloperPayload
         {
-        [Key((int) 1)]
+        [Key(1)]
         public System.String developerPayload{ get; set; }
         
     }

@@ -15,21 +15,21 @@ namespace S
     [MessagePack.MessagePackObjectAttribute(false)]
     public class TutorialModule_SetStep
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public int stepId { get; set; }
     }
 
     [MessagePack.MessagePackObjectAttribute(false)]
     public class TutorialModule_SetChapter
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public int chapterId { get; set; }
     }
 
     [MessagePack.MessagePackObjectAttribute(false)]
     public class TutorialModule_SetIsFirstAfterBattleTutorial
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public bool value { get; set; }
     }
 }

@@ -332,11 +332,11 @@ namespace S
     [MessagePack.MessagePackObjectAttribute(false)]
     public class SubmarineUpgradesModule_TryUpgrade
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public SubmarineBlueprintType submarineUpgradeType { get; set; }
-        [MessagePack.Key((int)(2))]
+        [MessagePack.Key(2)]
         public int slotIndex { get; set; }
-        [MessagePack.Key((int)(3))]
+        [MessagePack.Key(3)]
         public int blueprintsCount { get; set; }
 
     }
@@ -344,9 +344,9 @@ namespace S
     [MessagePack.MessagePackObjectAttribute(false)]
     public class SubmarineUpgradesModule_TryUpgradeHull
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public int slotIndex { get; set; }
-        [MessagePack.Key((int)(2))]
+        [MessagePack.Key(2)]
         public int blueprintsCount { get; set; }
 
     }
@@ -354,9 +354,9 @@ namespace S
     [MessagePack.MessagePackObjectAttribute(false)]
     public class SubmarineUpgradesModule_TryUpgradeEngine
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public int slotIndex { get; set; }
-        [MessagePack.Key((int)(2))]
+        [MessagePack.Key(2)]
         public int blueprintsCount { get; set; }
 
     }
@@ -364,9 +364,9 @@ namespace S
     [MessagePack.MessagePackObjectAttribute(false)]
     public class SubmarineUpgradesModule_TryUpgradeMainWeapon
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public int slotIndex { get; set; }
-        [MessagePack.Key((int)(2))]
+        [MessagePack.Key(2)]
         public int blueprintsCount { get; set; }
 
     }
@@ -374,9 +374,9 @@ namespace S
     [MessagePack.MessagePackObjectAttribute(false)]
     public class SubmarineUpgradesModule_TryUpgradeSecondWeapon
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public int slotIndex { get; set; }
-        [MessagePack.Key((int)(2))]
+        [MessagePack.Key(2)]
         public int blueprintsCount { get; set; }
 
     }
@@ -384,15 +384,15 @@ namespace S
     [MessagePack.MessagePackObjectAttribute(false)]
     public class SubmarineUpgradesModule_TryRefundBlueprints
     {
-        [MessagePack.Key((int)(1))]
+        [MessagePack.Key(1)]
         public MoneyType costType { get; set; }
-        [MessagePack.Key((int)(2))]
+        [MessagePack.Key(2)]
         public int costAmount { get; set; }
-        [MessagePack.Key((int)(3))]
+        [MessagePack.Key(3)]
         public SubmarineBlueprintType bpType { get; set; }
-        [MessagePack.Key((int)(4))]
+        [MessagePack.Key(4)]
         public int submarineTier { get; set; }
-        [MessagePack.Key((int)(5))]
+        [MessagePack.Key(5)]
         public int blueprintsAmount { get; set; }
 
     }
