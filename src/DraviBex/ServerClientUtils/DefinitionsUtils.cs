@@ -41,10 +41,10 @@ namespace DraviBex.ServerClientUtils
 
                         // A fresh instance replaces the field, so no earlier values carry into the
                         // parsed result.
-                        object obj = Activator.CreateInstance(field.FieldType);
-                        field.SetValue(defs, obj);
+                        object instance = Activator.CreateInstance(field.FieldType);
+                        field.SetValue(defs, instance);
                         
-                        DefsParser.PopulateObject(json, obj);
+                        DefsParser.PopulateObject(json, instance);
                     }
                 }
             }

@@ -172,8 +172,7 @@ namespace DraviBex.SaveSystem.SQLiteStorage
 			using (var command = CreateCommand("SELECT value FROM strings WHERE key = $key"))
 			{
 				command.Parameters.AddWithValue("$key", key);
-				var value = (string)command.ExecuteScalar();
-				return value ?? defaultValue;
+				return (string)command.ExecuteScalar() ?? defaultValue;
 			}
 		}
 

@@ -344,8 +344,7 @@ namespace DraviBex.SharedLogic.Modules
 
 		internal int CalculateMoney(BattleRewardDef def, BattleResult battleResult)
 		{
-			var res = MoneyBase(def, battleResult) * RepairKoef(battleResult) * PerkMoneyKoef() * EmblemMoneyKoef(battleResult) * PremMoneyKoef() * BattleKoeff(battleResult);
-			return (int) res;
+			return (int) (MoneyBase(def, battleResult) * RepairKoef(battleResult) * PerkMoneyKoef() * EmblemMoneyKoef(battleResult) * PremMoneyKoef() * BattleKoeff(battleResult));
 		}
 
 		private decimal MoneyBase(BattleRewardDef def, BattleResult battleResult)
@@ -361,8 +360,7 @@ namespace DraviBex.SharedLogic.Modules
 
 		internal int CalculateExperience(BattleRewardDef def, BattleResult battleResult)
 		{
-			var res = ExperienceBase(def, battleResult) * RepairKoef(battleResult) * PerkExpKoef() * EmblemExpKoef(battleResult) * PremExpKoef();
-			return (int) res;
+			return (int) (ExperienceBase(def, battleResult) * RepairKoef(battleResult) * PerkExpKoef() * EmblemExpKoef(battleResult) * PremExpKoef());
 		}
 
 		private decimal ExperienceBase(BattleRewardDef def, BattleResult battleResult)
@@ -372,8 +370,7 @@ namespace DraviBex.SharedLogic.Modules
 
 		internal int CalculateTrophies(BattleRewardDef def, BattleResult battleResult)
 		{
-			var res = TrophyBase(battleResult) * RepairKoef(battleResult) * PerkTrophyKoef() * EmblemThrophyKoef(battleResult) * PremTrophyKoef();
-			return (int) res;
+			return (int) (TrophyBase(battleResult) * RepairKoef(battleResult) * PerkTrophyKoef() * EmblemThrophyKoef(battleResult) * PremTrophyKoef());
 		}
 
 		private decimal TrophyBase(BattleResult battleResult)
@@ -576,16 +573,16 @@ namespace DraviBex.SharedLogic.Modules
 					"ExpBase", (float) Base(def, battleResult)
 				},
 				{
-					"Kills", battleResult.Kills * (float) def.PerfKoef * (float) Base(def, battleResult)
+					"Kills", battleResult.Kills * def.PerfKoef * (float) Base(def, battleResult)
 				},
 				{
-					"Assists", battleResult.Assists * _setting.BattleResultAssistsKoeff * (float) def.PerfKoef * (float) Base(def, battleResult)
+					"Assists", battleResult.Assists * _setting.BattleResultAssistsKoeff * def.PerfKoef * (float) Base(def, battleResult)
 				},
 				{
-					"CapturePoints", battleResult.CpCapturedCount * (float) def.PerfKoef * (float) Base(def, battleResult)
+					"CapturePoints", battleResult.CpCapturedCount * def.PerfKoef * (float) Base(def, battleResult)
 				},
 				{
-					"Modules", (battleResult.UsedModules + battleResult.UsedTorpedoes) * (float) Base(def, battleResult) * (float) def.ModuleKoef
+					"Modules", (battleResult.UsedModules + battleResult.UsedTorpedoes) * (float) Base(def, battleResult) * def.ModuleKoef
 				},
 				{
 					"ExpEmblem", (float) CalculateWeightExpKoeff(EmblemExpKoef(battleResult), def, battleResult)

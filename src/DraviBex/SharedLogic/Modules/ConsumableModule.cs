@@ -270,16 +270,16 @@ namespace DraviBex.SharedLogic.Modules
             ConsumableModuleItem[] storageItems = GetModules(SubmarineFaction.None, SubmarineType.None).ToArray();
             for (int i = 0; i < allDefs.Length; i++)
             {
-                ConsumableModuleDef def2 = allDefs[i];
-                ModuleSlotType slotType = GetSlotType(def2);
+                ConsumableModuleDef moduleDef = allDefs[i];
+                ModuleSlotType slotType = GetSlotType(moduleDef);
 
                 int limit = GetSlotLimit(slotType, def);
-                int hasInSub = submarineItem.Modules.Count(a => a.ItemId == def2.Id);
+                int hasInSub = submarineItem.Modules.Count(a => a.ItemId == moduleDef.Id);
                 int canBeIn = Math.Max(0, limit - hasInSub);
                 if (canBeIn == 0)
                     continue;
                 
-                ConsumableModuleItem[] modules = storageItems.Where(a => a.ItemId == def2.Id).ToArray();
+                ConsumableModuleItem[] modules = storageItems.Where(a => a.ItemId == moduleDef.Id).ToArray();
                 int onStorage = modules.Length;
                 canBeIn = Math.Min(onStorage, canBeIn);
                 if (canBeIn < 1)

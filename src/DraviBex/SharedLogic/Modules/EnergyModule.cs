@@ -121,8 +121,7 @@ namespace DraviBex.SharedLogic.Modules
 
 		public int MaxEnergy(EnergyType energyType)
 		{
-			var defML = _def[energyType];
-			return defML.MaximumEnergy;
+			return _def[energyType].MaximumEnergy;
 		}
 
 		public PriceDef GetRestorePriceForType(EnergyType energyType)

@@ -67,20 +67,20 @@ namespace DraviBex.SharedLogic.Modules
 		[SharedCommand]
 		internal void AddExperience(int delta)
 		{
-			var infiniteLvl = InfiniteLevel;
+			var prevInfiniteLvl = InfiniteLevel;
 			
 			State.Experience = Exp + delta;
 			_questModule.IncrementQuestByTypeSL("earn_exp", delta);
 			OnExperienceChanged.Schedule();
 			
-			var infiniteLvl2 = InfiniteLevel;
+			var newInfiniteLvl = InfiniteLevel;
 			
-			if(infiniteLvl < infiniteLvl2)
+			if(prevInfiniteLvl < newInfiniteLvl)
 			{
-				for(int i = infiniteLvl + 1; i <= infiniteLvl2; ++i)
+				for(int i = prevInfiniteLvl + 1; i <= newInfiniteLvl; ++i)
 				{
-					var defML = GetDefByLevel(i);
-					_rewardsModule.GiveReward(defML.LevelUpRewardId);
+					var levelDef = GetDefByLevel(i);
+					_rewardsModule.GiveReward(levelDef.LevelUpRewardId);
 				
 					OnLevelUpInternal?.Invoke( i );
 					OnLevelUp.Schedule(CommandTimestamp, i);
@@ -90,13 +90,13 @@ namespace DraviBex.SharedLogic.Modules
 				}
 			}
 			
-			if(infiniteLvl > infiniteLvl2)
+			if(prevInfiniteLvl > newInfiniteLvl)
 			{
-				OnLevelUpInternal?.Invoke( infiniteLvl2 );
-				OnLevelUp.Schedule(CommandTimestamp, infiniteLvl2);
+				OnLevelUpInternal?.Invoke( newInfiniteLvl );
+				OnLevelUp.Schedule(CommandTimestamp, newInfiniteLvl);
 				
-				UpdateModifierDef(infiniteLvl2);
-				AddLevelToClaim(infiniteLvl2);
+				UpdateModifierDef(newInfiniteLvl);
+				AddLevelToClaim(newInfiniteLvl);
 			}
 		}
 		
@@ -172,18 +172,18 @@ namespace DraviBex.SharedLogic.Modules
 			var prevLast = _experienceDefs[_experienceDefs.Count - 2];
 
 			var diff = last.Experience - prevLast.Experience;
-			var expDiff = (exp - prevLast.Experience) / diff;
+			var lvlDiff = (exp - prevLast.Experience) / diff;
 
-			return last.Level + expDiff - 1;
+			return last.Level + lvlDiff - 1;
 		}
 
 		private ExperienceDef GetDefByLevel(int lvl)
 		{
-			var defML = _experienceDefs.FirstOrDefault(a => a.Level == lvl);
+			var levelDef = _experienceDefs.FirstOrDefault(a => a.Level == lvl);
 			
-			if(defML != null)
+			if(levelDef != null)
 			{
-				return defML;
+				return levelDef;
 			}
 		
 			var last = _experienceDefs.Last();

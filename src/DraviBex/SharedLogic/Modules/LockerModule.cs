@@ -54,8 +54,8 @@ namespace DraviBex.SharedLogic.Modules
         public bool HasUnlockedSubmarines => State.UnlockedSubmarines.Count > 0;
 
         public bool UnlockedSubmarines() {
-            foreach (var submarines in State.UnlockedSubmarines) {
-                if (_lockerDefs.Any(x => x.Tag == submarines &&
+            foreach (var submarineId in State.UnlockedSubmarines) {
+                if (_lockerDefs.Any(x => x.Tag == submarineId &&
                                          x.LockerType == LockerType.Submarine)) {
                     return true;
                 }

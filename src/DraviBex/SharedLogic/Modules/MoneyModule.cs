@@ -58,9 +58,9 @@ namespace DraviBex.SharedLogic.Modules
                 }
             }
 
-            foreach (var priceMoneyDef in prices)
+            foreach (var currencyTotal in prices)
             {
-                Spend(priceMoneyDef.Key, priceMoneyDef.Value, "Fatigue", string.Empty);
+                Spend(currencyTotal.Key, currencyTotal.Value, "Fatigue", string.Empty);
             }
         }
 

@@ -21,9 +21,8 @@ namespace DraviBex.SharedLogic.Modules {
             if (ReferenceEquals(offer, null)) {
                 return 0;
             }
-            var offerNameHashCode = offer.GetHashCode();
 
-            return offerNameHashCode;
+            return offer.GetHashCode();
         }
     }
 }

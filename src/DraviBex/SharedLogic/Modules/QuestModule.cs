@@ -39,7 +39,7 @@ namespace DraviBex.SharedLogic.Modules
         /// <summary>Sets up the quest's rewards in its state.</summary>
         protected abstract void SetupRevenue(QuestState questState);
 
-        protected abstract void GiveRevenue(QuestState questDef, bool doubleRevenue, DateTime dateTime);
+        protected abstract void GiveRevenue(QuestState questState, bool doubleRevenue, DateTime dateTime);
 
         /// <summary>The time from which a quest given at this time is open, in ticks.</summary>
         protected virtual long GetQuestTimestamp(string questId, DateTime time)

@@ -70,8 +70,8 @@ namespace DraviBex.SharedLogic.Modules
         
         public new int GetEventQuestCountComplited()
         {
-            var questDef = _questModule.ComplitedQuestByClass("Weekly");
-            return questDef.Where(x=>x.QuestGroupIndex == GetQuestGroupfromIndex()).ToList().Count;
+            var completedQuestDefs = _questModule.ComplitedQuestByClass("Weekly");
+            return completedQuestDefs.Where(x=>x.QuestGroupIndex == GetQuestGroupfromIndex()).ToList().Count;
         }
     }
 }

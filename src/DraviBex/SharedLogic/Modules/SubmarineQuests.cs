@@ -147,17 +147,17 @@ namespace DraviBex.SharedLogic.Modules
             questState.Rewards.Add(_submarineChestModule.SetupReward(chest));
         }
 
-        protected override void GiveRevenue(QuestState questDef, bool doubleRevenue, DateTime dateTime)
+        protected override void GiveRevenue(QuestState questState, bool doubleRevenue, DateTime dateTime)
         {
             // Each pass hands out the first reward, so it is given once per entry in Rewards, and
             // twice per entry when doubleRevenue is set.
-            foreach (var _ in questDef.Rewards)
+            foreach (var _ in questState.Rewards)
             {
-                _submarineChestModule.GiveRewardToPlayer(questDef.Rewards[0]);
+                _submarineChestModule.GiveRewardToPlayer(questState.Rewards[0]);
                 
                 if (doubleRevenue)
                 {
-                    _submarineChestModule.GiveRewardToPlayer(questDef.Rewards[0]);
+                    _submarineChestModule.GiveRewardToPlayer(questState.Rewards[0]);
                 }
             }
         }

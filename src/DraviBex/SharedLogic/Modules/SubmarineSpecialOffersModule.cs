@@ -189,11 +189,11 @@ namespace DraviBex.SharedLogic.Modules
 		/// </summary>
 		internal void OnUpgradeOffer(SubmarineItem submarineItem)
 		{
-			double a = System.Math.Round(submarineItem.UpgradeChanceAdd, 2);
-			double b = 0.04f;
+			double roundedChanceAdd = System.Math.Round(submarineItem.UpgradeChanceAdd, 2);
+			double chanceThreshold = 0.04f;
 			var submarineDef = _submarinesDefsDict[submarineItem.ItemId];
 			var tier = submarineDef.Tier;
-			if (a >= b)
+			if (roundedChanceAdd >= chanceThreshold)
 			{
 				var rouletteOffers = _offerDefs.FindAll(x => x.OfferType == OfferType.Roulette);
 

@@ -238,8 +238,8 @@ namespace DraviBex.SharedLogic.Modules
                 _lockerModule.UnlockByPremium(submarineDefId);
                 if (slotIndex < 0)
                 {
-                    var bought = SlotAvailableToBuy();
-                    if (!bought)
+                    var slotAvailable = SlotAvailableToBuy();
+                    if (!slotAvailable)
                     {
                         return;
                     }
@@ -477,10 +477,10 @@ namespace DraviBex.SharedLogic.Modules
 
             var time = GetFatigueDef(submarine.ItemId, submarine.FatigueLevel).Time;
 
-            var textSpan = new TimeSpan(0, 0, (int) time);
+            var timeSpan = new TimeSpan(0, 0, (int) time);
             var alreadyCooldownSpan = new TimeSpan(submarine.LastFatigueLvlUpTimestamp - CommandTimestamp.Ticks);
 
-            return (int)((alreadyCooldownSpan + textSpan).TotalSeconds);
+            return (int)((alreadyCooldownSpan + timeSpan).TotalSeconds);
         }
 
         [SharedCommand("Время снятия износа лодки за просмотр рекламы")]
@@ -587,7 +587,7 @@ namespace DraviBex.SharedLogic.Modules
                 upgradeStats.SecondWeapon = submarineUpgradesDef.SecondWeapon - 1;
             }
 
-            var basicStats = new SubmarineStats((SubmarineStats)submarineDef);
+            var basicStats = new SubmarineStats(submarineDef);
             var perksStats = _perksModule.GetPerksBuffs(submarineitem, 0);
             var coeffStats = new SubmarineStats(1) + upgradeStats + perksStats;
             return basicStats * coeffStats;
@@ -697,8 +697,7 @@ namespace DraviBex.SharedLogic.Modules
         }
         public List<S.SubmarineItem> GetAllSubmarines()
         {
-            var res = State.Slots.Where(x => x != null).ToList();
-            return res;
+            return State.Slots.Where(x => x != null).ToList();
         }
         public int ActiveSubmarineIndex => State.ActiveSubmarineIndex;
 
@@ -744,8 +743,7 @@ namespace DraviBex.SharedLogic.Modules
 
         public bool HasSubmarine(string itemId)
         {
-            var result = State.Slots.Find(x => x != null && x.ItemId == itemId) != null;
-            return result;
+            return State.Slots.Find(x => x != null && x.ItemId == itemId) != null;
         }
 
         internal int MaxAcceptableTier()

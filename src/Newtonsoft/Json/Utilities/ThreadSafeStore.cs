@@ -50,7 +50,7 @@ namespace Newtonsoft.Json.Utilities
                         return value;
                     }
                     // Copy, then swap, so threads reading the old dictionary are unaffected.
-                    Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>((IDictionary<TKey, TValue>)_store);
+                    Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>(_store);
                     dictionary[key] = newValue;
                     Volatile.Write(ref _store, dictionary);
                 }
