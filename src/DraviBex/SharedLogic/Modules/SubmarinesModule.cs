@@ -214,10 +214,10 @@ namespace DraviBex.SharedLogic.Modules
 
             if (State.Slots.Count > slotIndex)
             {
-                var subminsInSlot = State.Slots[slotIndex];
-                if (subminsInSlot != null)
+                var submarineInSlot = State.Slots[slotIndex];
+                if (submarineInSlot != null)
                 {
-                    _storageModule.AddItem(subminsInSlot);
+                    _storageModule.AddItem(submarineInSlot);
                 }
                 State.Slots[slotIndex] = submarine;
             }
@@ -406,9 +406,9 @@ namespace DraviBex.SharedLogic.Modules
             var activeSubmarineDef = _submarinesDefsDict[activeSubmarine.ItemId];
             var maxFatigue = GetMaxFatigue(activeSubmarine.ItemId);
 
-            var hellCondition = activeSubmarine.FatigueLevel > 0 || activeSubmarine.NoFatigueBattles >= activeSubmarineDef.Durability - 1;
+            var fatigueIsDue = activeSubmarine.FatigueLevel > 0 || activeSubmarine.NoFatigueBattles >= activeSubmarineDef.Durability - 1;
 
-            if (!hellCondition)
+            if (!fatigueIsDue)
             {
                 activeSubmarine.NoFatigueBattles++;
                 return;
